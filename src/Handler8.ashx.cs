@@ -1,0 +1,59 @@
+using System;
+using System.Configuration;
+using System.Web;
+using System.IO;
+using System.Data.SqlClient;
+
+public class Handler8 : IHttpHandler
+{
+    public string GetConnectionString()
+    {
+        return ConfigurationManager.AppSettings["con"].ToString();
+    }
+
+    public void ProcessRequest(HttpContext context)
+    {
+        string U_ID = "";
+        U_ID = context.Request.QueryString["id"].ToString();
+        MemoryStream memoryStream = new MemoryStream();
+        SqlConnection cn = new SqlConnection(GetConnectionString());
+        SqlCommand cmd = new SqlCommand();
+        cmd.CommandText = "select m_photo from stdphoto where app_no=@app_no";
+        cmd.Parameters.AddWithValue("@app_no", U_ID);
+        cmd.Connection = cn;
+        cn.Open();
+        SqlDataReader dr = cmd.ExecuteReader();
+        dr.Read();
+        if (dr.HasRows)
+        {
+            try
+            {
+                if (dr["m_photo"] != "" || dr["m_photo"] != null)
+                {
+                    byte[] data = (byte[])dr["m_photo"];
+                    dr.Close();
+                    cn.Close();
+                    memoryStream.Write(data, 0, data.Length);
+                    context.Response.Buffer = true;
+                    context.Response.BinaryWrite(data);
+                    memoryStream.Dispose();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+    }
+
+
+    public bool IsReusable
+    {
+        get
+        {
+            return false;
+        }
+    }
+
+
+}

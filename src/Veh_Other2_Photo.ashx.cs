@@ -1,0 +1,61 @@
+using System;
+using System.Configuration;
+using System.Web;
+using System.IO;
+using System.Data.SqlClient;
+
+public class Veh_Other2_Photo : IHttpHandler
+{
+    public string GetConnectionString()
+    {
+        return ConfigurationManager.AppSettings["con"].ToString();
+    }
+
+    public void ProcessRequest(HttpContext context)
+    {
+        string U_ID = "";
+        U_ID = context.Request.QueryString["id"].ToString();
+        MemoryStream memoryStream = new MemoryStream();
+        SqlConnection cn = new SqlConnection(GetConnectionString());
+        SqlCommand cmd = new SqlCommand();
+        cmd.CommandText = "select v_other2 from Vehicle_Insurance where Veh_ID=@Veh_ID";
+        cmd.Parameters.AddWithValue("@Veh_ID", U_ID);
+        cmd.Connection = cn;
+        cn.Open();
+        SqlDataReader dr = cmd.ExecuteReader();
+        dr.Read();
+        if (dr.HasRows)
+        {
+            try
+            {
+                if (dr["v_other2"] != "" || dr["v_other2"] != null)
+                {
+                    byte[] data = (byte[])dr["v_other2"];
+                    dr.Close();
+                    cn.Close();
+                    memoryStream.Write(data, 0, data.Length);
+                    context.Response.Buffer = true;
+                    context.Response.BinaryWrite(data);
+                    memoryStream.Dispose();
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+
+    }
+
+
+    public bool IsReusable
+    {
+        get
+        {
+            return false;
+        }
+    }
+
+
+}
