@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Handler2.ashx.cs" Class="Handler2" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Handler8.ashx.cs" Class="Handler8" %>

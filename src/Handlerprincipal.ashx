@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Handlerprincipal.ashx.cs" Class="principalHandler" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Hgaurdianphoto.ashx.cs" Class="Hgaurdianphoto" %>

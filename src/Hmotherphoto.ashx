@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Hmotherphoto.ashx.cs" Class="Hmotherphoto" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="Principalsign.ashx.cs" Class="Principalsign" %>

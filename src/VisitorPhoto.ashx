@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="VisitorPhoto.ashx.cs" Class="VisitorPhoto" %>
