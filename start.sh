@@ -9,4 +9,4 @@ trap 'kill $(jobs -p) 2>/dev/null' EXIT
 dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll "${1:-db/college.db}" 1433 &
 fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 &
 nginx -p "$PWD" -c nginx.conf &
-wait
+wait -n
