@@ -25,7 +25,7 @@ public class Handler2 : IHttpHandler
         SqlDataReader dr = cmd.ExecuteReader();
         if (dr.Read())
         {
-            byte[] data = (byte[])dr["photo"];
+            byte[] data = dr["photo"] != DBNull.Value ? (byte[])dr["photo"] : new byte[0];
             dr.Close();
             cn.Close();
             memoryStream.Write(data, 0, data.Length);
@@ -36,6 +36,10 @@ public class Handler2 : IHttpHandler
                 context.Response.WriteFile("~/images/dummyimg.png");
             memoryStream.Dispose();
         }
+        else
+            context.Response.WriteFile("~/images/dummyimg.png");
+        dr.Close();
+        cn.Close();
     }
 
     public bool IsReusable

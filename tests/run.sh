@@ -6,10 +6,10 @@ dir=$(mktemp -d)
 for f in photo m_photo g_photo reg right other2 visitor; do head -c 10000 /dev/urandom > "$dir/$f"; done
 cp src/images/dummyimg.png "$dir/sign"
 sqlite3 "$dir/college.db" < db/schema.sql
-sqlite3 "$dir/college.db" "insert into registration values ('A1', 'R1'), ('A2', 'R2');
-insert into stdphoto values ('A1', readfile('$dir/photo'), readfile('$dir/m_photo'), readfile('$dir/g_photo')), ('A2', X'', null, null);
+sqlite3 "$dir/college.db" "insert into registration values ('A1', 'R1'), ('A2', 'R2'), ('A3', 'R3');
+insert into stdphoto values ('A1', readfile('$dir/photo'), readfile('$dir/m_photo'), readfile('$dir/g_photo')), ('A2', X'', null, null), ('A3', null, null, null);
 insert into collinfo values (readfile('$dir/sign'));
-insert into Vehicle_Insurance values ('V1', readfile('$dir/reg'), readfile('$dir/right'), readfile('$dir/other2'));
+insert into Vehicle_Insurance values ('V1', readfile('$dir/reg'), readfile('$dir/right'), readfile('$dir/other2')), ('V2', null, null, null);
 insert into VisitorsPhoto values ('7', readfile('$dir/visitor'));"
 rm -f src/college/Principal_Signature.jpeg
 bash start.sh "$dir/college.db" > "$dir/site.log" 2>&1 &
@@ -45,6 +45,10 @@ check "Veh_Reg_Photo serves the vehicle's registration photo" serves "Veh_Reg_Ph
 check "Veh_Right_Photo serves the vehicle's right photo" serves "Veh_Right_Photo.ashx?id=V1" "$dir/right"
 check "Veh_Other2_Photo serves the vehicle's other photo" serves "Veh_Other2_Photo.ashx?id=V1" "$dir/other2"
 check "VisitorPhoto serves the visitor's photo" serves "VisitorPhoto.ashx?VisitorID=7" "$dir/visitor"
+for u in "Handler8.ashx?id=A3" "Hmotherphoto.ashx?id=A3" "Hgaurdianphoto.ashx?id=A3" "Veh_Reg_Photo.ashx?id=V2" "Veh_Right_Photo.ashx?id=V2" "Veh_Other2_Photo.ashx?id=V2"; do
+    curl -s -o /dev/null "http://localhost:8080/$u"
+done
+check "The handlers close their connection also when no photo is stored" one_connection
 
 kill $site
 wait $site 2>/dev/null
