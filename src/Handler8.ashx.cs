@@ -28,7 +28,7 @@ public class Handler8 : IHttpHandler
         {
             try
             {
-                if (dr["m_photo"] != "" || dr["m_photo"] != null)
+                if (dr["m_photo"] != DBNull.Value)
                 {
                     byte[] data = (byte[])dr["m_photo"];
                     dr.Close();
@@ -43,6 +43,8 @@ public class Handler8 : IHttpHandler
             {
             }
         }
+        dr.Close();
+        cn.Close();
 
     }
 

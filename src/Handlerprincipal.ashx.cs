@@ -35,6 +35,8 @@ public class principalHandler : IHttpHandler, IRequiresSessionState
                 memoryStream.Dispose();
             }
         }
+        dr.Close();
+        cn.Close();
     }
 
 

@@ -31,7 +31,7 @@ public class Hgaurdianphoto : IHttpHandler
                 SqlDataReader dr = cmd.ExecuteReader();
                 if (dr.Read())
                 {
-                    if (dr["g_photo"] != null)
+                    if (dr["g_photo"] != DBNull.Value)
                     {
                         byte[] data = (byte[])dr["g_photo"];
                         dr.Close();
@@ -42,6 +42,8 @@ public class Hgaurdianphoto : IHttpHandler
                         memoryStream.Dispose();
                     }
                 }
+                dr.Close();
+                cn.Close();
             }
         }
         catch

@@ -27,7 +27,7 @@ public class Hmotherphoto : IHttpHandler
             SqlDataReader dr = cmd.ExecuteReader();
             if (dr.Read())
             {
-                if (dr["m_photo"] != null)
+                if (dr["m_photo"] != DBNull.Value)
                 {
                     byte[] data = (byte[])dr["m_photo"];
                     dr.Close();
@@ -38,6 +38,8 @@ public class Hmotherphoto : IHttpHandler
                     memoryStream.Dispose();
                 }
             }
+            dr.Close();
+            cn.Close();
         }
         catch
         {

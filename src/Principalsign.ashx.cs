@@ -32,14 +32,18 @@ public class Principalsign : IHttpHandler
                 memoryStream.Write(data, 0, data.Length);
                 if (data.Length > 0)
                 {
+                    memoryStream.Position = 0;
                     Image img = Image.FromStream(memoryStream, false, false);
                     img.Save(HttpContext.Current.Server.MapPath("~/college/Principal_Signature.jpeg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+                    img.Dispose();
                 }
                 context.Response.Buffer = true;
                 context.Response.BinaryWrite(data);
                 memoryStream.Dispose();
             }
         }
+        dr.Close();
+        cn.Close();
     }
 
 

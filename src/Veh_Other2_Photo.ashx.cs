@@ -28,7 +28,7 @@ public class Veh_Other2_Photo : IHttpHandler
         {
             try
             {
-                if (dr["v_other2"] != "" || dr["v_other2"] != null)
+                if (dr["v_other2"] != DBNull.Value)
                 {
                     byte[] data = (byte[])dr["v_other2"];
                     dr.Close();
@@ -44,6 +44,8 @@ public class Veh_Other2_Photo : IHttpHandler
 
             }
         }
+        dr.Close();
+        cn.Close();
 
 
     }

@@ -28,7 +28,7 @@ public class Veh_Reg_Photo : IHttpHandler
         {
             try
             {
-                if (dr["Reg_Photo"] != "" || dr["Reg_Photo"] != null)
+                if (dr["Reg_Photo"] != DBNull.Value)
                 {
                     byte[] data = (byte[])dr["Reg_Photo"];
                     dr.Close();
@@ -43,6 +43,8 @@ public class Veh_Reg_Photo : IHttpHandler
             {
             }
         }
+        dr.Close();
+        cn.Close();
 
     }
 

@@ -28,7 +28,7 @@ public class Veh_Right_Photo : IHttpHandler
         {
             try
             {
-                if (dr["v_right"] != "" || dr["v_right"] != null)
+                if (dr["v_right"] != DBNull.Value)
                 {
                     byte[] data = (byte[])dr["v_right"];
                     dr.Close();
@@ -43,6 +43,8 @@ public class Veh_Right_Photo : IHttpHandler
             {
             }
         }
+        dr.Close();
+        cn.Close();
 
     }
 

@@ -28,11 +28,16 @@ check() {
 serves() {
     [ "$(curl -s -o "$dir/got" -w '%{http_code}' "http://localhost:8080/$1")" = 200 ] && cmp -s "$dir/got" "$2"
 }
+one_connection() {  # established connections at the stand-in's port 1433 (0599 in /proc/net/tcp)
+    [ "$(awk '$2 ~ /:0599$/ && $4 == "01"' /proc/net/tcp | wc -l)" = 1 ]
+}
 jpeg() {
     [ "$(head -c 3 "$1" | od -An -tx1)" = " ff d8 ff" ]
 }
 check "Handler2 serves the student's photo by roll number" serves "Handler2.ashx?rollno=R1" "$dir/photo"
 check "Handler2 serves dummyimg.png for an empty photo" serves "Handler2.ashx?rollno=R2" src/images/dummyimg.png
+check "Handler2 serves dummyimg.png for a photo not stored" serves "Handler2.ashx?rollno=R3" src/images/dummyimg.png
+check "Handler2 serves dummyimg.png for a roll number with no photo row" serves "Handler2.ashx?rollno=R9" src/images/dummyimg.png
 check "Handler8 serves the mother's photo" serves "Handler8.ashx?id=A1" "$dir/m_photo"
 check "Hmotherphoto serves the mother's photo" serves "Hmotherphoto.ashx?id=A1" "$dir/m_photo"
 check "Hgaurdianphoto serves the guardian's photo" serves "Hgaurdianphoto.ashx?id=A1" "$dir/g_photo"
