@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using System.IO;
 using System.Data.SqlClient;
 using System.Configuration;
 
@@ -13,7 +12,6 @@ public class Handler2 : IHttpHandler
 
     public void ProcessRequest(HttpContext context)
     {
-        MemoryStream memoryStream = new MemoryStream();
         SqlConnection cn = new SqlConnection(GetConnectionString());
         SqlCommand cmd = new SqlCommand();
         string rollno = context.Request.QueryString["rollno"].ToString();
@@ -28,13 +26,11 @@ public class Handler2 : IHttpHandler
             byte[] data = dr["photo"] != DBNull.Value ? (byte[])dr["photo"] : new byte[0];
             dr.Close();
             cn.Close();
-            memoryStream.Write(data, 0, data.Length);
             context.Response.Buffer = true;
             if (data.Length > 0)
                 context.Response.BinaryWrite(data);
             else
                 context.Response.WriteFile("~/images/dummyimg.png");
-            memoryStream.Dispose();
         }
         else
             context.Response.WriteFile("~/images/dummyimg.png");

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Web;
-using System.IO;
 using System.Data.SqlClient;
 
 public class Handler8 : IHttpHandler
@@ -15,7 +14,6 @@ public class Handler8 : IHttpHandler
     {
         string U_ID = "";
         U_ID = context.Request.QueryString["id"].ToString();
-        MemoryStream memoryStream = new MemoryStream();
         SqlConnection cn = new SqlConnection(GetConnectionString());
         SqlCommand cmd = new SqlCommand();
         cmd.CommandText = "select m_photo from stdphoto where app_no=@app_no";
@@ -33,10 +31,8 @@ public class Handler8 : IHttpHandler
                     byte[] data = (byte[])dr["m_photo"];
                     dr.Close();
                     cn.Close();
-                    memoryStream.Write(data, 0, data.Length);
                     context.Response.Buffer = true;
                     context.Response.BinaryWrite(data);
-                    memoryStream.Dispose();
                 }
             }
             catch

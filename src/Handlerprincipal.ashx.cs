@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
 using System.Web;
 using System.Data.SqlClient;
 using System.Web.SessionState;
@@ -15,7 +14,6 @@ public class principalHandler : IHttpHandler, IRequiresSessionState
     public void ProcessRequest(HttpContext context)
     {
 
-        MemoryStream memoryStream = new MemoryStream();
         SqlConnection cn = new SqlConnection(GetConnectionString());
         SqlCommand cmd = new SqlCommand();
         cmd.CommandText = "select principal_sign from collinfo";
@@ -29,10 +27,8 @@ public class principalHandler : IHttpHandler, IRequiresSessionState
                 byte[] data = (byte[])dr["principal_sign"];
                 dr.Close();
                 cn.Close();
-                memoryStream.Write(data, 0, data.Length);
                 context.Response.Buffer = true;
                 context.Response.BinaryWrite(data);
-                memoryStream.Dispose();
             }
         }
         dr.Close();

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Web;
-using System.IO;
 using System.Data.SqlClient;
 
 
@@ -21,7 +20,6 @@ public class Hgaurdianphoto : IHttpHandler
             if (U_ID != "")
             {
 
-                MemoryStream memoryStream = new MemoryStream();
                 SqlConnection cn = new SqlConnection(GetConnectionString());
                 SqlCommand cmd = new SqlCommand();
                 cmd.CommandText = "select g_photo from stdphoto where app_no=@app_no";
@@ -36,10 +34,8 @@ public class Hgaurdianphoto : IHttpHandler
                         byte[] data = (byte[])dr["g_photo"];
                         dr.Close();
                         cn.Close();
-                        memoryStream.Write(data, 0, data.Length);
                         context.Response.Buffer = true;
                         context.Response.BinaryWrite(data);
-                        memoryStream.Dispose();
                     }
                 }
                 dr.Close();

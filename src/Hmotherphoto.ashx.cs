@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Web;
-using System.IO;
 using System.Data.SqlClient;
 
 public class Hmotherphoto : IHttpHandler
@@ -17,7 +16,6 @@ public class Hmotherphoto : IHttpHandler
         {
             string U_ID = "";
             U_ID = context.Request.QueryString["id"].ToString();
-            MemoryStream memoryStream = new MemoryStream();
             SqlConnection cn = new SqlConnection(GetConnectionString());
             SqlCommand cmd = new SqlCommand();
             cmd.CommandText = "select m_photo from stdphoto where app_no=@app_no";
@@ -32,10 +30,8 @@ public class Hmotherphoto : IHttpHandler
                     byte[] data = (byte[])dr["m_photo"];
                     dr.Close();
                     cn.Close();
-                    memoryStream.Write(data, 0, data.Length);
                     context.Response.Buffer = true;
                     context.Response.BinaryWrite(data);
-                    memoryStream.Dispose();
                 }
             }
             dr.Close();

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Web;
-using System.IO;
 using System.Data.SqlClient;
 
 public class Veh_Other2_Photo : IHttpHandler
@@ -15,7 +14,6 @@ public class Veh_Other2_Photo : IHttpHandler
     {
         string U_ID = "";
         U_ID = context.Request.QueryString["id"].ToString();
-        MemoryStream memoryStream = new MemoryStream();
         SqlConnection cn = new SqlConnection(GetConnectionString());
         SqlCommand cmd = new SqlCommand();
         cmd.CommandText = "select v_other2 from Vehicle_Insurance where Veh_ID=@Veh_ID";
@@ -33,10 +31,8 @@ public class Veh_Other2_Photo : IHttpHandler
                     byte[] data = (byte[])dr["v_other2"];
                     dr.Close();
                     cn.Close();
-                    memoryStream.Write(data, 0, data.Length);
                     context.Response.Buffer = true;
                     context.Response.BinaryWrite(data);
-                    memoryStream.Dispose();
                 }
             }
             catch

@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
 using System.Web;
 using System.Data.SqlClient;
 
@@ -14,7 +13,6 @@ public class VisitorPhoto : IHttpHandler
     public void ProcessRequest(HttpContext context)
     {
         string VisitorID = context.Request.QueryString["VisitorID"];
-        MemoryStream memoryStream = new MemoryStream();
         SqlConnection cn = new SqlConnection(GetConnectionString());
         SqlCommand cmd = new SqlCommand();
         
@@ -32,10 +30,8 @@ public class VisitorPhoto : IHttpHandler
         if (dr.HasRows)
         {
             byte[] data = (byte[])dr["VisitorPhoto"];
-            memoryStream.Write(data, 0, data.Length);
             context.Response.Buffer = true;
             context.Response.BinaryWrite(data);
-            memoryStream.Dispose();
 
         }
 
